@@ -16,7 +16,7 @@ namespace linefrac
 	///      clicked on line:           user adds a new point between the 2 endpts of the line
 	///   Right Button:                 shows a menu of the commands available in the current mode
 	/// </summary>
-	public partial class MainForm : System.Windows.Forms.Form
+	internal partial class MainForm : System.Windows.Forms.Form
 	{
 		#region Data Members
 		/// <summary>The build number of this product.</summary>
