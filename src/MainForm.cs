@@ -262,6 +262,7 @@ namespace linefrac
 			defaultColor = Color.Red;
 			mouseMoveState = MouseMoveState.Normal;
 			iDragPoint = -1;
+			m_LastMouseDownPosition = new prPoint(0, 0);
 
 			gridSize = 1;
 			m_moviePlayFrameDelay = 30;
@@ -1175,7 +1176,7 @@ namespace linefrac
 			ffActive.KeyFrame = true;
 			fmUndo = fm;
 			fm.Add(ffActive.Clone());
-			fm.CurrentKeyFrame = fm.Count-1;
+			fm.CurrentKeyFrame = fm.KeyFrameCount-1;
 			SetStatus("The fractal movie now has "+fm.KeyFrameCount.ToString()+" key frames.");
 		}
 
@@ -1530,8 +1531,9 @@ namespace linefrac
 					}
 					SetStatus("Deleting this point would make the fractal non-converging.");
 				}
+				else
+					SetStatus("Point "+i+" has been removed.");
 				Invalidate();
-				SetStatus("Point "+i+" has been removed.");
 			}
 		}
 

@@ -161,20 +161,37 @@ namespace linefrac.Tests
 			mi.PerformClick();
 		}
 
-		/// <summary>Answers the next modal dialog from a timer.</summary>
+		/// <summary>Texts of the dialogs that came after the answered one, closed unanswered.</summary>
+		public static string Unanswered = "";
+
+		/// <summary>Answers the next modal dialog from a timer; a dialog after it is closed and noted in Unanswered.</summary>
+		static System.Windows.Forms.Timer answering;
+
 		public static void Answer(Action<Form> act)
 		{
 			System.Windows.Forms.Timer t = new System.Windows.Forms.Timer();
+			int ticks = 0;
+			if ( answering != null )
+				answering.Stop();
+			answering = t;
+			Unanswered = "";
 			t.Interval = 200;
 			t.Tick += delegate
 			{
+				if ( ++ticks > 300 )
+					t.Stop();
 				foreach ( Form dlg in new ArrayList(Application.OpenForms) )
-					if ( dlg.Modal )
+					if ( dlg.Modal && act != null )
 					{
-						t.Stop();
-						t.Dispose();
-						act(dlg);
+						Action<Form> a = act;
+						act = null;
+						a(dlg);
 						return;
+					}
+					else if ( dlg.Modal )
+					{
+						Unanswered += dlg.Text + ": " + Find<Label>(dlg, l => l.Text.Length > 0).Text;
+						dlg.Close();
 					}
 			};
 			t.Start();
