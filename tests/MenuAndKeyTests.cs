@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using Xunit;
@@ -111,6 +113,34 @@ namespace linefrac.Tests
 			Assert.Equal("EditFractal", Ui.Mode(f));
 			Ui.Choose(f, "File", "Exit");
 			Assert.True(f.IsDisposed);
+		}
+
+		[Fact]
+		public void MenuTables_FillEveryEntry_PutEachInAGroup_AndGiveNoTwoEntriesOfOneModeTheSameKey()
+		{
+			using ( MainForm f = Ui.StartEditing() )
+			{
+				Array entries = Ui.Get<Array>(f, "aMenuData");
+				for ( int i = 0; i < entries.Length; i++ )
+				{
+					object a = entries.GetValue(i);
+					Assert.NotNull(Ui.Get<string>(a, "text"));
+					Assert.NotNull(Ui.Get<string>(a, "shortcut"));
+					Assert.DoesNotContain(",", Ui.Get<string>(a, "help"));
+					for ( int j = i + 1; j < entries.Length; j++ )
+					{
+						object b = entries.GetValue(j);
+						bool sameKey = Ui.Get<Keys>(a, "keyCode") != Keys.None && Ui.Get<Keys>(a, "keyCode") == Ui.Get<Keys>(b, "keyCode") && Ui.Get<Keys>(a, "modifiers") == Ui.Get<Keys>(b, "modifiers");
+						Assert.False(sameKey && (Ui.Get<AppMode>(a, "appMode") & Ui.Get<AppMode>(b, "appMode")) != 0, i + " and " + j + " share a key");
+					}
+				}
+				HashSet<string> grouped = new HashSet<string>();
+				foreach ( object g in Ui.Get<Array>(f, "aMenuGroup") )
+					foreach ( object iog in Ui.Get<Array>(g, "amiog") )
+						grouped.Add(Ui.Get<object>(iog, "emi").ToString());
+				grouped.Remove("None");
+				Assert.Equal(entries.Length, grouped.Count);
+			}
 		}
 	}
 }
