@@ -60,7 +60,7 @@ namespace linefrac.Tests
 			using ( MainForm f = Ui.StartEditing() )
 			{
 				Ui.Draw(f, 50, 200, 150, 100, 250, 200);
-				Ui.Holding(Keys.Shift, delegate
+				Ui.Holding(f, Keys.Shift, delegate
 				{
 					Ui.Drag(f, 150, 100, 160, 120);
 					Assert.Equal(new Point(60, 220), new Point(Ui.Fractal(f)[0].Xi, Ui.Fractal(f)[0].Yi));
@@ -79,7 +79,7 @@ namespace linefrac.Tests
 			using ( MainForm f = Ui.StartEditing() )
 			{
 				Ui.Draw(f, 50, 200, 150, 100, 250, 200, 350, 120);
-				Ui.Holding(Keys.Control, delegate { Ui.Drag(f, 40, 90, 260, 210); });
+				Ui.Holding(f, Keys.Control, delegate { Ui.Drag(f, 40, 90, 260, 210); });
 				FractalFrame ff = Ui.Fractal(f);
 				Assert.Equal(new bool[] { true, true, false }, new bool[] { ff[0].Selected, ff[1].Selected, ff[2].Selected });
 			}

@@ -229,9 +229,13 @@ namespace linefrac.Tests
 		}
 
 		/// <summary>Holds the modifier key down on the X display (xdotool) while the action runs.</summary>
-		public static void Holding(Keys modifier, Action act)
+		public static void Holding(MainForm f, Keys modifier, Action act)
 		{
 			string key = modifier == Keys.Shift ? "shift" : "ctrl";
+			Point p = f.PointToScreen(new Point(f.ClientSize.Width - 5, 5));
+			Run("xdotool", "mousemove " + p.X + " " + p.Y);
+			f.Activate();
+			Pump();
 			Run("xdotool", "keydown " + key);
 			try
 			{
