@@ -594,7 +594,7 @@ namespace linefrac
 							break;
 						case MouseMoveState.DragSelection:
 							Rectangle rectAgain;
-							rectAgain = Rectangle.FromLTRB(Math.Min(m_pDragStart.X, m_pDragNow.X), Math.Min(m_pDragStart.Y, m_pDragNow.Y), Math.Max(m_pDragStart.X, m_pDragNow.X), Math.Max(m_pDragStart.Y, m_pDragNow.Y));
+							rectAgain = DragSelectionRectangle;
 							ControlPaint.DrawReversibleFrame(rectAgain, BackColor, FrameStyle.Dashed);
 							m_pDragStart = rectAgain.Location;
 							Interop.ScreenToClient(Handle, ref m_pDragStart);
