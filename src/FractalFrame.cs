@@ -826,7 +826,12 @@ namespace linefrac
 
 			if(this.NeedsRedrawing(rcBounds))
 			{
+				if(bmpWhenDrawn != null)
+				{
+					bmpWhenDrawn.Dispose();
+				}
 				bmpWhenDrawn = new Bitmap(rcBounds.Width, rcBounds.Height, bitmapFormat);
+				Bitmap bmpDrawing = bmpWhenDrawn;
 				Graphics gBmp = Graphics.FromImage(bmpWhenDrawn);
 				gBmp.FillRectangle(sbBack, 0, 0, rcBounds.Width, rcBounds.Height);
 				if(g != null)
@@ -866,11 +871,14 @@ namespace linefrac
 						g1.DrawImage(bmpWhenDrawn, rcSize, rcNew, GraphicsUnit.Pixel);
 						bmpWhenDrawn.Dispose();
 					}
+					g1.Dispose();
 					gBmp.Dispose();
 					bmpWhenDrawn = bmpNew;
 				}
 				else
 				{
+					gBmp.Dispose();
+					bmpDrawing.Dispose();
 					ForceRedraw();
 				}
 			}
@@ -895,6 +903,7 @@ namespace linefrac
 						GraphicsUnit.Pixel);
 				}
 			}
+			sbBack.Dispose();
 			rcDrawn = rcWhenDrawn;
 		}
 
@@ -985,7 +994,7 @@ namespace linefrac
 
 			DrawFractalPrep();
 			DrawFractalInternal(g, null, Color.Empty, 0, ref rcDrawn, rcBounds,
-				depth, bmpWhenDrawn);
+				depth, null);
 		}
 
 		public Rectangle EditLineRectangle( int index)
@@ -1407,10 +1416,10 @@ namespace linefrac
 						g.DrawEllipse(new Pen(Color.Orange), BaselineCenter.X - maxDist, BaselineCenter.Y - maxDist, maxDist*2, maxDist*2);
 					}
 				}
-				// Stored as a ratio of the radius to baseLineLength, so it scales to any child
-				// segment. For a baseline of 100 and fDispersion 144, the ratio is 1.44, and a 10
-				// px segment later gets a square 14 px wide.
-				dispersion = fDispersion / baseLineLength;
+				// Stored as a ratio of the radius to this frame's BaselineLength, so it scales to any
+				// child segment. For a baseline of 100 and fDispersion 144, the ratio is 1.44, and a
+				// 10 px segment later gets a square 14 px wide.
+				dispersion = fDispersion / BaselineLength;
 			}
 			float dist2 = baseLineLength * dispersion / 2;
 

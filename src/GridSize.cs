@@ -152,7 +152,7 @@ namespace linefrac
 		/// </summary>
 		private void hScrollBar1_Scroll(object sender, System.Windows.Forms.ScrollEventArgs e)
 		{
-			lbGridSize.Text = hScrollBar1.Value.ToString();
+			lbGridSize.Text = e.NewValue.ToString();
 		}
 	}
 }

@@ -154,7 +154,7 @@ namespace linefrac
 		public void DrawPage(Graphics g, Rectangle rcBounds)
 		{
 			// These are kept for the helpers, and the Setup methods also read rcBounds. A Setup
-			// therefore places points from the bounds of the last DrawPage call.
+			// therefore places points from the bounds of the last DrawPage call or resize.
 			this.g = g;
 			this.rcBounds = rcBounds;
 			// This is a static flag on FractalFrame, so setting it here affects all frames, not
@@ -225,6 +225,7 @@ namespace linefrac
         	// Start. This is because each setup depends on what the setups before it built. If ep
         	// was NoMorePages, the loop ends after GeneralDirections moves on to it.
         	ePage epSave = ep;
+        	rcBounds = rcNew;
         	if (fm != null)
         		fm.Clear();
         	if (ff != null)
@@ -550,6 +551,8 @@ namespace linefrac
 					g.DrawImage(bitmap, rcBounds);
 				}
 			}
+			gbm.Dispose();
+			bitmap.Dispose();
         }
 
         private void GeneralDirections()

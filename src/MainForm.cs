@@ -436,7 +436,12 @@ namespace linefrac
 						StringFormat strFmt = new StringFormat();
 						strFmt.LineAlignment = StringAlignment.Center;
 						strFmt.Alignment = StringAlignment.Center;
-						e.Graphics.DrawString("Left click somewhere to start building a line fractal.", new Font("Arial",12), new SolidBrush(Color.Turquoise), VisibleRectangle, strFmt);
+						Font fntHint = new Font("Arial",12);
+						SolidBrush brushHint = new SolidBrush(Color.Turquoise);
+						e.Graphics.DrawString("Left click somewhere to start building a line fractal.", fntHint, brushHint, VisibleRectangle, strFmt);
+						fntHint.Dispose();
+						brushHint.Dispose();
+						strFmt.Dispose();
 					}
 					else
 					{
@@ -544,6 +549,7 @@ namespace linefrac
 						{
 							fm[fm.IndexFromKeyFrameIndex(iKeyFrameIndex)].DrawFractalDirect(g, VisibleRectangle);
 						}
+						g.Dispose();
 					}
 					e.Graphics.DrawImage(allKeyFramesBitmap, Rectangle.FromLTRB(0,0,allKeyFramesBitmap.Width,allKeyFramesBitmap.Height), 0,0, allKeyFramesBitmap.Width,allKeyFramesBitmap.Height, GraphicsUnit.Pixel);
 					break;
@@ -723,13 +729,18 @@ namespace linefrac
 		{
 			RegistryKey rkcr = Registry.ClassesRoot.CreateSubKey(".lf.gif");
 			rkcr.SetValue("", "linefractalContest");
+			rkcr.Close();
 
 			rkcr = Registry.ClassesRoot.CreateSubKey("linefractalContest");
-			rkcr = rkcr.CreateSubKey("shell");
+			RegistryKey rkshell = rkcr.CreateSubKey("shell");
 
-			RegistryKey rkopen = rkcr.CreateSubKey("open");
+			RegistryKey rkopen = rkshell.CreateSubKey("open");
 			RegistryKey rkcommand = rkopen.CreateSubKey("command");
 			rkcommand.SetValue("", "\""+Environment.GetCommandLineArgs()[0]+"\" \"%L\"");
+			rkcommand.Close();
+			rkopen.Close();
+			rkshell.Close();
+			rkcr.Close();
 		}
 
 		/// <summary>Fractal_Load_Click() - Processes the Fractal Load Click Event.</summary>
@@ -931,7 +942,7 @@ namespace linefrac
 			}
 			catch (FormatException e)
 			{
-				MessageBox.Show("Could not load file: " + e.Message);
+				throw new FormatException("Could not load file: " + e.Message);
 			}
 		}
 
@@ -1002,10 +1013,11 @@ namespace linefrac
 		private bool LoadFractal(String sFileName)
 		{
 			bool success = false;
+			System.IO.FileStream fs = null;
 			SetFileStatus(sFileName, "Loading fractal");
 			try
 			{
-				System.IO.FileStream fs = new System.IO.FileStream(sFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+				fs = new System.IO.FileStream(sFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 
 				String extension = sFileName.Substring(sFileName.Length-7,7).ToLower();
 				switch ( extension )
@@ -1036,6 +1048,8 @@ namespace linefrac
 			{
 				MessageBox.Show(this, e.Message, "File Load Error", MessageBoxButtons.OK);
 				SetStatus(sFileName+" failed to load.");
+				if ( fs != null )
+					fs.Close();
 			}
 			return success;
 		}
@@ -1159,7 +1173,7 @@ namespace linefrac
 		{
 			ffUndo = ffActive.Clone();
 			ffActive.Clear();
-			fmUndo = fm;
+			fmUndo = fm.CloneKeyFrames();
 			fm.Clear();
 			defaultColor = Color.Red;
 			mouseMoveState = MouseMoveState.Normal;
@@ -1174,7 +1188,7 @@ namespace linefrac
 		{
 			ffUndo = ffActive.Clone();
 			ffActive.KeyFrame = true;
-			fmUndo = fm;
+			fmUndo = fm.CloneKeyFrames();
 			fm.Add(ffActive.Clone());
 			fm.CurrentKeyFrame = fm.KeyFrameCount-1;
 			SetStatus("The fractal movie now has "+fm.KeyFrameCount.ToString()+" key frames.");
@@ -1200,7 +1214,7 @@ namespace linefrac
 		/// <summary>WriteFractalToMovie_Click() - Overwrites the currently hilited movie frame with the currently loaded Fractal.</summary>
 		private void WriteFractalToMovie_Click(object sender, System.EventArgs e)
 		{
-			fmUndo = fm;
+			fmUndo = fm.CloneKeyFrames();
 			ffUndo = ffActive.Clone();
 			if ( fm.CurrentKeyFrame != -1 )
 			{
@@ -1252,7 +1266,7 @@ namespace linefrac
 		/// <summary>CenterMovie_Click() - Center all the key frames of this movie.</summary>
 		private void CenterMovie_Click(object sender, System.EventArgs e)
 		{
-			fmUndo = fm;
+			fmUndo = fm.CloneKeyFrames();
 			ffUndo = ffActive.Clone();
 			fm.CenterMovie(VisibleRectangle);
 		}
@@ -1289,11 +1303,12 @@ namespace linefrac
 			bool success = false;
 			SetFileStatus(sFileName, "Loading movie");
 			System.IO.FileStream fs = new System.IO.FileStream(sFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-			fmUndo = fm;	//save the prior current movie in case of failure etc.
+			fmUndo = fm.CloneKeyFrames();	//save the prior current movie in case of failure etc.
 			ffUndo = ffActive.Clone();
 			try
 			{
 				System.Runtime.Serialization.Formatters.Binary.BinaryFormatter deserializer = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+				deserializer.Binder = new MovieBinder();
 				fm = (FractalMovie) deserializer.Deserialize(fs);
 				SetStatus(sFileName+" is loaded.");
 				success = true;
@@ -1306,6 +1321,20 @@ namespace linefrac
 			}
 			fs.Close();
 			return success;
+		}
+
+		/// <summary>MovieBinder - Lets a movie file name only the types that a movie is made of.</summary>
+		private class MovieBinder : System.Runtime.Serialization.SerializationBinder
+		{
+			static readonly Type[] aMovieTypes = { typeof(FractalMovie), typeof(FractalFrame), typeof(prFractalPoint), typeof(ArrayList), typeof(Color), typeof(Rectangle), typeof(Bitmap) };
+
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				foreach ( Type t in aMovieTypes )
+					if ( t.FullName == typeName )
+						return t;
+				throw new System.Runtime.Serialization.SerializationException(typeName+" is not part of a line fractal movie.");
+			}
 		}
 
 		/// <summary>SwapFrames_Click() - swap movie key frame.</summary>
@@ -1468,7 +1497,7 @@ namespace linefrac
 		/// <summary>XformMovieToFit_Click() - Transform movie to fit.</summary>
 		private void XformMovieToFit_Click(object sender, System.EventArgs e)
 		{
-			fmUndo = fm;
+			fmUndo = fm.CloneKeyFrames();
 			ffUndo = ffActive.Clone();
 			Rectangle rect = VisibleRectangle;
 			rect.Inflate(-2,-2);
@@ -1924,7 +1953,7 @@ namespace linefrac
 				conditionMet &=  (ffActive.Count > 0);
 
 			if ( (conditions & eCondition.NoLinesSelected) != 0 )
-				conditionMet &=  !(ffActive.AreAnyLinesNotSelected);
+				conditionMet &=  !(ffActive.AreAnyLinesSelected);
 
 			if ( (conditions & eCondition.HilitedKeyFrameIsNotCurrent) != 0 )
 				conditionMet &=  (fm.HiliteKeyFrame != fm.CurrentKeyFrame);

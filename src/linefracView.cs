@@ -254,14 +254,14 @@ namespace linefrac
 		}
 
 		/// <summary>
-		/// Gives an empty rectangle for -1. Each thumbnail is inset by frameSpacing within its
-		/// 120-pixel cell.
+		/// Gives an empty rectangle for -1 or an index with no key frame. Each thumbnail is inset by
+		/// frameSpacing within its 120-pixel cell.
 		/// </summary>
 		public Rectangle EditViewRectangle(Rectangle rcBounds, int KeyFrameIndex)
 		{
 			Rectangle	rcResult;
 
-			if ((KeyFrameIndex != -1) && (this[IndexFromKeyFrameIndex(KeyFrameIndex)].KeyFrame))
+			if ((KeyFrameIndex != -1) && (IndexFromKeyFrameIndex(KeyFrameIndex) < Count) && (this[IndexFromKeyFrameIndex(KeyFrameIndex)].KeyFrame))
 			{
 				int KeyFramesAcross = rcBounds.Width / (frameWidth + frameSpacing + frameSpacing);
 
@@ -326,7 +326,8 @@ namespace linefrac
 							rcSource.Height,
 							FractalFrame.bitmapFormat);
 						g2 = Graphics.FromImage(abmpEditViews[iKeyFrameIndex]);
-						g2.FillRectangle(new SolidBrush(f.BackgroundColor), rcSource);
+						Brush brushBack = new SolidBrush(f.BackgroundColor);
+						g2.FillRectangle(brushBack, rcSource);
 
 						// The frame is fitted on a copy so the stored frame keeps its own
 						// coordinates.
@@ -338,6 +339,8 @@ namespace linefrac
 						fr.DrawPoints(g2, 3);
 
 						g2.DrawString("Frame " + iKeyFrameIndex.ToString(), fntView, brushWhite, rcSource);
+						g2.Dispose();
+						brushBack.Dispose();
 					}
 
 					rcFrame = EditViewRectangle(rcBounds, iKeyFrameIndex);
@@ -363,6 +366,12 @@ namespace linefrac
 					iKeyFrameIndex++;
 				}
 			}
+
+			penWhite.Dispose();
+			penRed.Dispose();
+			penGreen.Dispose();
+			brushWhite.Dispose();
+			fntView.Dispose();
 		}
 
 		/// <summary>

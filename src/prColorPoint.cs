@@ -76,12 +76,18 @@ namespace linefrac
 		public void DrawPoint (Graphics g, float d)
 		{
 			// Centres a circle of diameter d on the rounded point position.
-			g.FillEllipse(new SolidBrush(color), Xi-d/2, Yi-d/2, d, d);
+			SolidBrush sb = new SolidBrush(color);
+			g.FillEllipse(sb, Xi-d/2, Yi-d/2, d, d);
+			sb.Dispose();
 		}
 		public void DrawCircle (Graphics g, float d, Color c)
 		{
-			g.DrawEllipse(new Pen(new SolidBrush(c), 1),
+			SolidBrush sb = new SolidBrush(c);
+			Pen p = new Pen(sb, 1);
+			g.DrawEllipse(p,
 				Xi-d/2, Yi-d/2, d, d);
+			p.Dispose();
+			sb.Dispose();
 		}
 		public void DrawCircledPoint (Graphics g, float d, Color c)
 		{

@@ -57,10 +57,8 @@ namespace linefrac
 		{	
 			// Calculate Rectangular coordinates, x & y
 			if ( rNeedsCalc ) {
-				// Rectangular values are rounded to whole units, so a polar edit then a read of X
-				// loses fractions, e.g. rho 10, theta 0.1 gives x 10, y 1.
-				x = (float) Math.Round(rho*Math.Cos(theta));
-				y = (float) Math.Round(rho*Math.Sin(theta));
+				x = (float) (rho*Math.Cos(theta));
+				y = (float) (rho*Math.Sin(theta));
 				rNeedsCalc = false;
 			}
 		}
@@ -201,8 +199,8 @@ namespace linefrac
 
 		public virtual void GetObjectData(SerializationInfo info, StreamingContext context)
 		{
-			info.AddValue("x", x);
-			info.AddValue("y", y);
+			info.AddValue("x", X);
+			info.AddValue("y", Y);
 		}
 		#endregion ISerialization
 

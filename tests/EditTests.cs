@@ -119,6 +119,11 @@ namespace linefrac.Tests
 				Ui.Choose(f, "Transform", "Stretch To Fit Window");
 				Ui.Fractal(f).DrawFractal(null, out rc, rcWindow);
 				Assert.True(rc.Height > rcWindow.Height * 3 / 4 || rc.Width > rcWindow.Width * 3 / 4, rc.ToString());
+
+				Ui.Choose(f, "File", "New");
+				Ui.Draw(f, 100, 300, 120, 300, 300, 200, 500, 300);
+				Ui.Choose(f, "Transform", "Stretch To Fit Window");
+				Assert.True(Ui.Fractal(f).BaselineLength > rcWindow.Width / 2, "a short first line must not shrink it");
 			}
 		}
 

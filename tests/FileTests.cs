@@ -55,6 +55,45 @@ namespace linefrac.Tests
 			}
 		}
 
+		/// <summary>Writes the object as a movie file of LoadMovie (binary serialization).</summary>
+		static string WriteMovieFile(object movie)
+		{
+			string path = NewFileName();
+			using ( FileStream fs = File.Create(path) )
+				new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(fs, movie);
+			return path;
+		}
+
+		static bool LoadMovie(MainForm f, string path)
+		{
+			return (bool) typeof(MainForm).GetMethod("LoadMovie", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(f, new object[] { path });
+		}
+
+		[Fact]
+		public void LoadMovie_ReadsAMovieFile_AndOnARefusedOneUndoBringsTheMovieBack()
+		{
+			using ( MainForm f = Ui.StartEditing() )
+			{
+				Ui.Draw(f, 50, 200, 150, 100, 250, 200);
+				Ui.Key(f, Keys.Insert);
+				FractalMovie fm = Ui.Movie(f);
+				fm[0][1].Rotate(0.5f);
+				string path = WriteMovieFile(fm);
+				Assert.True(LoadMovie(f, path));
+				Assert.NotSame(fm, Ui.Movie(f));
+				Assert.Equal(fm[0][1].X, Ui.Movie(f)[0][1].X, 3);
+				Assert.Equal(fm[0][1].Y, Ui.Movie(f)[0][1].Y, 3);
+
+				FractalMovie other = new FractalMovie();
+				((System.Collections.IList) other).Add(new System.Version(1, 0));
+				Ui.Answer(dlg => Ui.Press(dlg, "OK"));
+				Assert.False(LoadMovie(f, WriteMovieFile(other)));
+				Assert.Empty(Ui.Movie(f));
+				Ui.Choose(f, "Undo");
+				Assert.Equal(1, Ui.Movie(f).KeyFrameCount);
+			}
+		}
+
 		[Fact]
 		public void DroppedFile_IsOpenedAndDrawn()
 		{

@@ -42,7 +42,7 @@ namespace linefrac.Tests
 		}
 
 		[Fact]
-		public void New_ClearsFractalAndMovie_AndUndoBringsTheFractalBack()
+		public void New_ClearsFractalAndMovie_AndUndoBringsBothBack()
 		{
 			using ( MainForm f = Ui.StartEditing() )
 			{
@@ -53,6 +53,7 @@ namespace linefrac.Tests
 				Assert.Empty(Ui.Movie(f));
 				Ui.Choose(f, "Undo");
 				Assert.Equal(150, Ui.Fractal(f)[1].Xi);
+				Assert.Equal(1, Ui.Movie(f).KeyFrameCount);
 			}
 		}
 

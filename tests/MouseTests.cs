@@ -70,6 +70,9 @@ namespace linefrac.Tests
 				Assert.Equal(new Point(60, 220), new Point(ff[0].Xi, ff[0].Yi));
 				Assert.Equal(new Point(460, 220), new Point(ff[2].Xi, ff[2].Yi));
 				Assert.Equal(new Point(260, 20), new Point(ff[1].Xi, ff[1].Yi));
+				Ui.Holding(f, Keys.Shift, delegate { Ui.Drag(f, 460, 220, 465, 220); });
+				Assert.Equal(262.5, ff[1].X, 2);
+				Assert.Equal(17.5, ff[1].Y, 2);
 			}
 		}
 

@@ -51,6 +51,10 @@ namespace linefrac.Tests
 				Ui.Move(f, 180, 60);
 				Ui.Choose(f, "Delete Frame 1");
 				Assert.Equal(1, fm.KeyFrameCount);
+				Ui.Move(f, 60, 60);
+				Ui.Choose(f, "Delete Frame 0");
+				Ui.Paint(f);
+				Assert.False(Ui.Get<bool>(f, "fInPaint"), "the paint of the empty movie failed");
 			}
 		}
 
