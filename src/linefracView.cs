@@ -260,8 +260,9 @@ namespace linefrac
 		public Rectangle EditViewRectangle(Rectangle rcBounds, int KeyFrameIndex)
 		{
 			Rectangle	rcResult;
+			int			iRealIndex = IndexFromKeyFrameIndex(KeyFrameIndex);
 
-			if ((KeyFrameIndex != -1) && (IndexFromKeyFrameIndex(KeyFrameIndex) < Count) && (this[IndexFromKeyFrameIndex(KeyFrameIndex)].KeyFrame))
+			if ((KeyFrameIndex != -1) && (iRealIndex < Count) && (this[iRealIndex].KeyFrame))
 			{
 				int KeyFramesAcross = rcBounds.Width / (frameWidth + frameSpacing + frameSpacing);
 
